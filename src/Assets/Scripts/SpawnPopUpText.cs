@@ -9,6 +9,7 @@ public class SpawnPopUpText : MonoBehaviour
         Vector3 loc = Camera.main.WorldToViewportPoint(transform.position);
         loc.y = loc.y + 0.1f; //Babysit it onto the player's head
         
-        Instantiate(popup, loc, Quaternion.identity);
+        Transform newPopText = (Transform) Instantiate(popup, loc, Quaternion.identity);
+        newPopText.guiText.text = t;
     }
 }

@@ -1,0 +1,39 @@
+// Loads the World scene that the example builds and plays it through the stand-in's frames and keys.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class Play
+{
+    protected TileMap map;
+    protected Character fox;
+
+    protected Play()
+    {
+        Random.seed = 7;
+        World.Register();
+        Application.LoadLevel("World");
+        Engine.Frame(); //loads the scene
+        Engine.Frame(); //starts it
+        map = GameObject.Find("GameController").GetComponent<TileMap>();
+        fox = GameObject.Find("Fox").GetComponent<Character>();
+        Engine.Printed.Clear();
+    }
+
+    //Holds these keys for a number of frames
+    protected static void Hold(int frames, params string[] keys)
+    {
+        Engine.Press(keys);
+        for (int i = 0; i < frames; i++) Engine.Frame();
+    }
+
+    protected static TileData Land(int x, int y)
+    {
+        return Engine.Objects.Select(g => g.GetComponent<TileData>())
+            .First(t => t != null && t.transform.position.x == x && t.transform.position.y == y);
+    }
+
+    protected static int Count(string name) { return Engine.Objects.Count(g => g.name == name); }
+}
