@@ -17,6 +17,7 @@ public abstract class Play
         Application.LoadLevel("World");
         Engine.Frame(); //loads the scene
         Engine.Frame(); //starts it
+        Engine.Frame(); //the first hero and enemy turns: the next come after 0.5 s and 1 s
         map = GameObject.Find("GameController").GetComponent<TileMap>();
         fox = GameObject.Find("Fox").GetComponent<Character>();
         Engine.Printed.Clear();
@@ -35,5 +36,25 @@ public abstract class Play
             .First(t => t != null && t.transform.position.x == x && t.transform.position.y == y);
     }
 
+    //Through the tile's own ChangeHarmony
+    protected static TileData Darken(int x, int y, int harmony)
+    {
+        Land(x, y).ChangeHarmony(-3);
+        Land(x, y).ChangeHarmony(harmony);
+        return Land(x, y);
+    }
+
     protected static int Count(string name) { return Engine.Objects.Count(g => g.name == name); }
+
+    protected static GameObject[] Demons() { return GameObject.FindGameObjectsWithTag("Foe"); }
+
+    //Spawns a demon through the game's own SpawnEnemy, then moves it onto this tile
+    protected Foe Demon(int x, int y)
+    {
+        int before = Demons().Length;
+        while (Demons().Length == before) map.SpawnEnemy();
+        Foe demon = Demons().Last().GetComponent<Foe>();
+        map.PlaceAt(demon, new[] { x, y });
+        return demon;
+    }
 }
