@@ -79,14 +79,15 @@ namespace UnityEngine
             pointer_in = false;
             scene.AddRange(Scenes[level_to_load]());
             level_to_load = null;
-            Send(Behaviours(), "Awake");
+            foreach (MonoBehaviour b in Behaviours()) Send(b, "Awake");
         }
 
         static List<MonoBehaviour> Behaviours() { return Objects.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList(); }
 
+        //Only started behaviours get the frame's messages
         static void Send(List<MonoBehaviour> behaviours, string message)
         {
-            foreach (MonoBehaviour b in behaviours) if (b.started || message == "Awake") Send(b, message);
+            foreach (MonoBehaviour b in behaviours) if (b.started) Send(b, message);
         }
 
         //Calls the message by name, where the behaviour has it

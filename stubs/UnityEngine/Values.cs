@@ -49,7 +49,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random generator = new System.Random();
+        static System.Random generator = new System.Random(System.Environment.TickCount); //seeded from the clock
 
         public static int seed { set { generator = new System.Random(value); } }
 
