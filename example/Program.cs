@@ -14,8 +14,8 @@ public static class Program
     {
         World.Register();
         Application.LoadLevel("World");
-        Engine.Frame(); //loads the scene
-        Engine.Frame(); //starts it
+        Engine.Frame(); //loads and starts the scene
+        Engine.Frame(); //its first frame draws the HUD
         Console.WriteLine("Lines: keys held (up down left right z space q w e r pause) and a number of frames, a bare number to wait, or 'click X Y'.");
         Console.WriteLine("Map: terrain and darkness 0..2 (.... destroyed); @ fox, V demon, G gate, T town, o spell orb, * fireball. Top row is y=12.");
         Show();

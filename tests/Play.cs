@@ -15,8 +15,7 @@ public abstract class Play
         Random.seed = 7;
         World.Register();
         Application.LoadLevel("World");
-        Engine.Frame(); //loads the scene
-        Engine.Frame(); //starts it
+        Engine.Frame(); //loads and starts the scene
         Engine.Frame(); //the first hero and enemy turns: the next come after 0.5 s and 1 s
         map = GameObject.Find("GameController").GetComponent<TileMap>();
         fox = GameObject.Find("Fox").GetComponent<Character>();

@@ -41,11 +41,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Gui.Clear();
-            foreach (MonoBehaviour b in Behaviours().Where(b => !b.started))
-            {
-                b.started = true;
-                Send(b, "Start");
-            }
+            StartNew();
             if (click.HasValue && !pointer_in)
             {
                 pointer_in = true;
@@ -69,7 +65,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
         }
 
-        //Empties the scene, makes the registered one, then wakes all its objects once they all exist
+        //Empties the scene, makes the registered one, then wakes all its objects once they all exist and starts them
         static void Load()
         {
             foreach (GameObject g in scene) g.destroyed = true;
@@ -80,6 +76,16 @@ namespace UnityEngine
             scene.AddRange(Scenes[level_to_load]());
             level_to_load = null;
             foreach (MonoBehaviour b in Behaviours()) Send(b, "Awake");
+            StartNew();
+        }
+
+        static void StartNew()
+        {
+            foreach (MonoBehaviour b in Behaviours().Where(b => !b.started))
+            {
+                b.started = true;
+                Send(b, "Start");
+            }
         }
 
         static List<MonoBehaviour> Behaviours() { return Objects.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList(); }
