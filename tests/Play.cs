@@ -51,7 +51,7 @@ public abstract class Play
     protected Foe Demon(int x, int y)
     {
         int before = Demons().Length;
-        while (Demons().Length == before) map.SpawnEnemy();
+        for (int i = 0; i < 100 && Demons().Length == before; i++) map.SpawnEnemy();
         Foe demon = Demons().Last().GetComponent<Foe>();
         map.PlaceAt(demon, new[] { x, y });
         return demon;

@@ -54,7 +54,7 @@ public class TurnsTest : Play
 
         int score = fox.score;
         for (int i = 0; i < 50 && fox.score == score; i++) Engine.Frame();
-        Assert.Equal(Engine.Objects.Select(g => g.GetComponent<TileData>()).Where(t => t != null).Sum(t => 3 - t.harmony), fox.score);
+        Assert.Equal(3 * 169 - Darkness(), fox.score); //the healthy land
     }
 
     [Fact]
