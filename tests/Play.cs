@@ -1,4 +1,5 @@
 // Loads the World scene that the example builds and plays it through the stand-in's frames and keys.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -29,10 +30,14 @@ public abstract class Play
         for (int i = 0; i < frames; i++) Engine.Frame();
     }
 
+    protected static IEnumerable<TileData> Lands()
+    {
+        return Engine.Objects.Select(g => g.GetComponent<TileData>()).Where(t => t != null);
+    }
+
     protected static TileData Land(int x, int y)
     {
-        return Engine.Objects.Select(g => g.GetComponent<TileData>())
-            .First(t => t != null && t.transform.position.x == x && t.transform.position.y == y);
+        return Lands().First(t => t.transform.position.x == x && t.transform.position.y == y);
     }
 
     //Through the tile's own ChangeHarmony

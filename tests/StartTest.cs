@@ -17,7 +17,7 @@ public class StartTest : Play
             }
         Assert.Equal("gate", Land(7, 7).structure);
         Assert.Equal(1, Count("GateSensor(Clone)"));
-        Assert.Contains(Engine.Objects, g => g.GetComponent<TileData>() != null && g.GetComponent<TileData>().structure == "town");
+        Assert.Contains(Lands(), t => t.structure == "town");
         Assert.Equal(new[] { 6, 6 }, fox.coords);
         Assert.Equal(6, fox.transform.position.x);
         Assert.True(Land(6, 6).claimed);

@@ -4,7 +4,7 @@ using Xunit;
 
 public class TurnsTest : Play
 {
-    static int Darkness() { return Engine.Objects.Select(g => g.GetComponent<TileData>()).Where(t => t != null).Sum(t => t.harmony); }
+    static int Darkness() { return Lands().Sum(t => t.harmony); }
 
     [Fact]
     public void DemonsSpawnOnlyOnDarkUnclaimedLandUpToSix()
