@@ -1,6 +1,6 @@
 using UnityEngine;
 
-//Every tile in SkewboardCol is an instance of this class
+//Every tile in the TileMap is an instance of this class
 public class TileData : MonoBehaviour
 {
     public TileMap tilemap; //Where we can request assets from

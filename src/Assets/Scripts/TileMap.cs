@@ -84,8 +84,8 @@ public class TileMap : MonoBehaviour
 		state_paused = false;
 		which_pause_state = "";
 		
-		GameObject themeCenter = GameObject.Find("ConstantsHolder");
-		tsc = themeCenter.GetComponent<TilesetConstants>();
+		GameObject constants = GameObject.Find("ConstantsHolder");
+		tsc = constants.GetComponent<TilesetConstants>();
 		
 		MAX_ENEMIES_AT_ONCE = 6;
 		ENEMY_SPAWN_CHANCE = 12;
@@ -273,8 +273,8 @@ public class TileMap : MonoBehaviour
 					Fox_stats.charge_orb_instance = (GameObject)Instantiate(fx_charge_orb,Fox_stats.transform.position,Fox_stats.transform.rotation);
 					
 					// Random first move to prevent aimless launching systematically in one specific direction
-					Vector2 foo = new Vector2(Random.Range(-400,400), Random.Range(-400,400));
-					Fox_stats.charge_orb_instance.rigidbody2D.AddForce(foo);
+					Vector2 first_move = new Vector2(Random.Range(-400,400), Random.Range(-400,400));
+					Fox_stats.charge_orb_instance.rigidbody2D.AddForce(first_move);
 				}
 			}
 			else
@@ -288,29 +288,29 @@ public class TileMap : MonoBehaviour
 			if(Fox_stats.casting_orb)
 			{
 				int power = 50;
-				GameObject bar = Fox_stats.charge_orb_instance;
+				GameObject orb = Fox_stats.charge_orb_instance;
 				Vector2 force;
 				
 				if(Input.GetKey(KeyCode.UpArrow))
 				{
 					force = new Vector2(0,power);
-					bar.rigidbody2D.AddForce(force);
+					orb.rigidbody2D.AddForce(force);
 				}
 				else if(Input.GetKey(KeyCode.DownArrow))
 				{
 					force = new Vector2(0,0-power);
-					bar.rigidbody2D.AddForce(force);
+					orb.rigidbody2D.AddForce(force);
 				}
 				
 				if(Input.GetKey(KeyCode.LeftArrow))
 				{
 					force = new Vector2(0-power,0);
-					bar.rigidbody2D.AddForce(force);
+					orb.rigidbody2D.AddForce(force);
 				}
 				else if(Input.GetKey(KeyCode.RightArrow))
 				{
 					force = new Vector2(power,0);
-					bar.rigidbody2D.AddForce(force);
+					orb.rigidbody2D.AddForce(force);
 				}
 			}
 		}
@@ -484,10 +484,10 @@ public class TileMap : MonoBehaviour
 				if(Fox_stats.dreams >= spell_cost)
 				{
 					Fox_stats.dreams -= spell_cost;
-					GameObject[] i = GameObject.FindGameObjectsWithTag("Foe");
-					for(int j=0;j<i.Length;j++)
+					GameObject[] foes = GameObject.FindGameObjectsWithTag("Foe");
+					for(int j=0;j<foes.Length;j++)
 					{
-						Foe foe = i[j].GetComponent("Foe") as Foe;
+						Foe foe = foes[j].GetComponent("Foe") as Foe;
 						foe.Die(false);
 					}
 				}
@@ -795,11 +795,11 @@ public class TileMap : MonoBehaviour
 			int hero_x = Fox_stats.coords[0]; 
 			int hero_y = Fox_stats.coords[1];
 			
-			bool button_unpressed = false;
+			bool hero_adjacent = false;
 			int curdirection = foe_char.animator.GetInteger("direction");
 			if(OrthoDistance(new int[] {foe_x,foe_y}, new int[] {hero_x,hero_y})==1)
 			{
-				button_unpressed = true;
+				hero_adjacent = true;
 				if(hero_x > foe_x)
 					ai_activity = 0;
 				else if(hero_x < foe_x)
@@ -817,7 +817,7 @@ public class TileMap : MonoBehaviour
 			foe_char.SetFacing(ai_activity);
 			
 			if(ai_activity == curdirection || Random.Range(0,99)<35)
-			if(button_unpressed) { foe_char.Attack(); }
+			if(hero_adjacent) { foe_char.Attack(); }
 		}
 		
 		if(Random.Range(0,99)<ENEMY_DAMAGE_CHANCE)
