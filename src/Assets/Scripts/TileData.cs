@@ -52,7 +52,7 @@ public class TileData : MonoBehaviour
 		    harmony = Mathf.Min(DESTROYED, Mathf.Max(0, harmony+n)); //Prevent going above bounds; FOR NOW, use the 0..3 for pollution instead of the -3..3 for both sides
 		    structure_sprite_renderer.enabled = (harmony != DESTROYED); //It's not destroyed
 		
-            object new_sprite = null;
+            Sprite new_sprite = null;
 
 		    if (harmony == DESTROYED) //Become a tileset-encoded ocean level tile
 		    {
@@ -111,7 +111,7 @@ public class TileData : MonoBehaviour
 			    }
 		    }
 
-		    sprite_renderer.sprite = (Sprite) new_sprite; //Houses both new and old sprites
+		    sprite_renderer.sprite = new_sprite; //Houses both new and old sprites
         }	
 		return (harmony != old_harmony); //Did we make a change or not, externally determined.	
 	}	
