@@ -513,7 +513,7 @@ public class TileMap : MonoBehaviour
 						{
 							int a = coords[0];
 							int b = coords[1];
-							if(!(lands[a,b].structure=="seal" && lands[a,b].harmony!=3))
+							if(!(lands[a,b].structure=="seal" && lands[a,b].harmony!=DESTROYED))
 								hasWon = false;
 						}
 						if(hasWon) // Only win when the world sealing is cast
