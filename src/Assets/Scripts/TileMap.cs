@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using System.Collections;
 using Boo;
 using Boo.Lang;
 using Random = UnityEngine.Random;
